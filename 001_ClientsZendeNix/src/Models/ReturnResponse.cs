@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace Clients.ZendeNix.Models
+{
+    /// <summary>
+    /// Данные о возврате операции
+    /// </summary>
+    public class ReturnResponse : ResponseBase
+    {
+    }
+}
