@@ -93,8 +93,8 @@ namespace Clients.ZendeNix.WebSocket
 
         /// <summary>
         /// Sends the sale token, then waits for exactly one reply and passes it to callback. Any
-        /// failure, including cancellation through CloseConnection, is only logged, so the returned
-        /// task never faults.
+        /// failure, including cancellation through CloseConnection, is logged and raises the
+        /// disconnect flag, so the returned task never faults.
         /// </summary>
         public async Task PaymentWaiting(string socketServer, string saleToken, Action<OnPayCallbackResponce> callback)
         {
@@ -125,6 +125,7 @@ namespace Clients.ZendeNix.WebSocket
             catch (Exception ex)
             {
                 _logger?.Information(ex, "[{0}] Failed to executing method {1}: {2}", nameof(PaymentWaiting), nameof(PaymentWaiting), ex.Message);
+                RxWebSocketEvent.IsDisconnected(true);
             }
         }
 

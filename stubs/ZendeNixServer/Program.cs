@@ -1,0 +1,1 @@
+ZendeNixServer.Build(args).Run();
