@@ -136,15 +136,19 @@ public sealed class ClientTests : IAsyncLifetime
         Assert.False(RxWebSocketEvent.IsDisconnectedEvent.Value);
     }
 
-    [Fact]
-    public async Task Close_connection_ends_a_pending_wait_without_a_callback()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task A_wait_ended_without_a_reply_raises_the_disconnect_flag_without_a_callback(bool closeConnection)
     {
         var created = Payments().Create(40).Data!;
         var called = false;
         using var socket = new ZendeNixWebSocketClient(_logger);
-        var waiting = socket.PaymentWaiting(created.DataSocket.WebWocketServer, created.SaleToken, _ => called = true);
+        // For a sale token it doesn't know, the stand-in sends a close frame instead of a reply.
+        var waiting = socket.PaymentWaiting(created.DataSocket.WebWocketServer, closeConnection ? created.SaleToken : "unknown", _ => called = true);
         await Task.Delay(300);
-        socket.CloseConnection();
+        if (closeConnection)
+            socket.CloseConnection();
         await waiting.WaitAsync(TimeSpan.FromSeconds(10));
 
         Assert.False(called);

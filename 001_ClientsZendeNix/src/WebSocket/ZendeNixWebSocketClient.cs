@@ -93,8 +93,8 @@ namespace Clients.ZendeNix.WebSocket
 
         /// <summary>
         /// Sends the sale token, then waits for exactly one reply and passes it to callback. Any
-        /// failure, including cancellation through CloseConnection, is logged and raises the
-        /// disconnect flag, so the returned task never faults.
+        /// failure, including cancellation through CloseConnection, is logged, raises the
+        /// disconnect flag and tears the connection down, so the returned task never faults.
         /// </summary>
         public async Task PaymentWaiting(string socketServer, string saleToken, Action<OnPayCallbackResponce> callback)
         {
@@ -112,12 +112,17 @@ namespace Clients.ZendeNix.WebSocket
                 {
                     await _webSocketClient.SendAsync(SerializeMessage(saleToken), WebSocketMessageType.Text, true, _cancellationTokenSource.Token);
                     // This blocks until the server pushes a message or the token is cancelled. The
-                    // receive result is discarded, so message length and close frames are not
-                    // checked.
-                    await _webSocketClient.ReceiveAsync(_buffer, _cancellationTokenSource.Token);
+                    // buffer is held here, so a CloseConnection that replaces it can't empty the reply.
+                    var buffer = _buffer;
+                    var received = await _webSocketClient.ReceiveAsync(buffer, _cancellationTokenSource.Token);
 
-                    // A literal JSON null yields a null response that is still passed to callback.
-                    callback.Invoke(DeserializeMessage(_buffer)!);
+                    // A close frame, an empty message or a literal JSON null is no reply: callback is
+                    // not invoked and the disconnect flag is raised.
+                    var response = received.MessageType == WebSocketMessageType.Close ? null : DeserializeMessage(buffer);
+                    if (response == null)
+                        RxWebSocketEvent.IsDisconnected(true);
+                    else
+                        callback.Invoke(response);
                 }
 
                 CloseWebSocketConnection();
@@ -126,6 +131,7 @@ namespace Clients.ZendeNix.WebSocket
             {
                 _logger?.Information(ex, "[{0}] Failed to executing method {1}: {2}", nameof(PaymentWaiting), nameof(PaymentWaiting), ex.Message);
                 RxWebSocketEvent.IsDisconnected(true);
+                CloseWebSocketConnection();
             }
         }
 
