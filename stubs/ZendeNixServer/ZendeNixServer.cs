@@ -8,9 +8,7 @@ public record Register(string Name, string Key);
 
 public record StaffMember(string Name, string Phone);
 
-public record Item(string Title, decimal Amount, decimal Price);
-
-public record CreateRequest(decimal Cost, int Duration, Item[]? Items, string? Key, StaffMember[]? Staff);
+public record CreateRequest(decimal Cost, int Duration, string? Key);
 
 public record KeyRequest(string? Key, string? Name, string? Sale_token, decimal Tips);
 
@@ -21,8 +19,6 @@ public class Operation
     public required string Register;
     public decimal Cost;
     public DateTime Expires;
-    public Item[] Items = [];
-    public StaffMember[] Staff = [];
     public short Status = 1;
     public bool? Result;
     public bool Returned;
@@ -86,7 +82,7 @@ public static class ZendeNixServer
                     return Fail(404, 411, "Касса не найдена");
                 var operation = new Operation
                 {
-                    Register = register.Key, Cost = body.Cost, Items = body.Items ?? [], Staff = body.Staff ?? [],
+                    Register = register.Key, Cost = body.Cost,
                     Expires = body.Duration > 0 ? DateTime.UtcNow.AddSeconds(body.Duration) : DateTime.MaxValue
                 };
                 operations.Add(operation);
