@@ -17,7 +17,7 @@ namespace Clients.ZendeNix.Pos
     /// </summary>
     public class PosClient : IPosClient
     {
-        private readonly RestClient _clients;
+        private readonly RestClient _client;
         private readonly ILogger _logger;
 
         private const string PosListPath = "api/s1/accounts";
@@ -41,12 +41,12 @@ namespace Clients.ZendeNix.Pos
                 ConfigureMessageHandler = configureMessageHandler
             };
 
-            this._clients = new RestClient(restClientOptions)
+            this._client = new RestClient(restClientOptions)
             {
                 Authenticator = new Authenticator(settings.ApiKey, settings.UserToken)
             };
 
-            this._clients.UseNewtonsoftJson();
+            this._client.UseNewtonsoftJson();
         }
 
         public RestResponse<List<PosData>> GetPos()
@@ -62,7 +62,7 @@ namespace Clients.ZendeNix.Pos
 
                 // On a transport or HTTP error, Data may be null. Only the catch below guarantees
                 // an empty list.
-                return _clients.Execute<List<PosData>>(request, _logger);
+                return _client.Execute<List<PosData>>(request, _logger);
             }
             catch (Exception ex)
             {
@@ -116,7 +116,7 @@ namespace Clients.ZendeNix.Pos
                     name = posName
                 }, "application/json");
 
-                var response = _clients.Execute<PosData>(request, _logger);
+                var response = _client.Execute<PosData>(request, _logger);
                 if (!response.IsSuccessful)
                 {
                     throw new Exception(response.Content);
