@@ -1,7 +1,6 @@
 // Stand-in for the QR payment service that Clients.ZendeNix calls: the same paths and JSON,
 // kept in memory. POST /guest/pay stands for the guest's phone paying an operation.
 using System.Net.WebSockets;
-using System.Text;
 using System.Text.Json;
 
 public record Register(string Name, string Key);

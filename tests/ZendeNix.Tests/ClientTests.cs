@@ -132,7 +132,7 @@ public sealed class ClientTests : IAsyncLifetime
         await waiting.WaitAsync(TimeSpan.FromSeconds(10));
 
         var result = Assert.Single(results);
-        Assert.Equal((created.SaleToken, (bool?)true, 45m), (result.SaleToken, result.Result, result.DataPay.TotalCost));
+        Assert.Equal((created.SaleToken, true, 45m), (result.SaleToken, result.Result, result.DataPay.TotalCost));
         Assert.False(RxWebSocketEvent.IsDisconnectedEvent.Value);
     }
 
