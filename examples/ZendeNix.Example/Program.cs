@@ -1,4 +1,4 @@
-// The library's example: one command per job, against the server named in zendenix.json.
+// The library's example: one command per use of the library, against the server named in zendenix.json.
 // dotnet run --project examples/ZendeNix.Example -- pos | create-pos NAME | staff | pay SUM [TITLE] | check TOKEN | cancel | refund TOKEN
 using Clients.ZendeNix.Models;
 using Clients.ZendeNix.Payment;
